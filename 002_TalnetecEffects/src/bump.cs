@@ -1,0 +1,235 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Runtime.InteropServices;
+using Tao.OpenGl;
+
+namespace Talnetec.Effects
+{
+    public class Bump : Effect
+    {
+        int p;
+        int handle1_vert;
+        int handle1_frag;
+        int u_texture0;
+        int u_texture1;
+        public Parameter x = new Parameter("",typeof(Parser),new Parser("0"));
+        public Parameter y = new Parameter("",typeof(Parser),new Parser("0"));
+        public Parameter par_yofs = new Parameter("",typeof(Parser),new Parser("0"));
+        public Parameter textureNormal = new Parameter("normal texture",typeof(Texture));
+        public Parameter textureEnvironment = new Parameter("environment texture",typeof(Texture));
+        public Parameter texture = new Parameter("texture",typeof(Texture));
+		public Parameter timer = new Parameter("",typeof(double),0.0);
+        Texture t1;
+        Texture t2;
+	    double lXofs;
+	    double lYofs;
+        double yofs;
+
+        public Bump()
+        {
+            Console.WriteLine("bump constructor called");
+        }
+
+        ~Bump()
+        {
+            Console.WriteLine("deinit called");
+        }
+
+        private string[] readFile(string filename) {
+            ArrayList arl = new ArrayList();
+            TextReader textreader = new StreamReader(filename);
+            String line;
+            while ((line = textreader.ReadLine()) != null)
+            {
+                // Each line gets an explicit NUL terminator before it is handed to
+                // glShaderSourceARB with a null length array, which reads every string up to its
+                // terminator.
+                line = line + "\0";
+                arl.Add(line);
+            }
+            return (string[]) arl.ToArray(typeof(string)); 
+        }
+
+	public override void Init(){
+	    InitPixelShader();
+	}
+
+        public override Object Draw()
+        {
+            t1 = (Texture) texture.Value; 
+            t2 = (Texture) textureNormal.Value; 
+            ((Parser)x.Value).SetVar(0,(double)timer.Value);
+            ((Parser)y.Value).SetVar(0,(double)timer.Value);
+            ((Parser)par_yofs.Value).SetVar(0,(double)timer.Value);
+	    lXofs = ((Parser)x.Value).Calculate();
+	    lYofs = ((Parser)y.Value).Calculate();
+	    yofs = ((Parser)par_yofs.Value).Calculate();
+            Gl.glDisable(2929); // GL_DEPTH_TEST
+            Gl.glPushMatrix();
+            Gl.glLoadIdentity();
+            // The x and y formulas are evaluated again here, so the quad is translated by the same
+            // offsets that shift the normal map, provided Calculate has no side effects.
+            Gl.glTranslated(((Parser)x.Value).Calculate(),((Parser)y.Value).Calculate(),0);
+   	    Gl.glClear(16384 | 512 | 256);
+            // This binds to whichever texture unit was active before, so with a stale active unit
+            // it changes that unit, not unit 0.
+            Gl.glBindTexture(3553,t1.Id);
+            Gl.glUseProgramObjectARB(p);
+            // The sampler uniforms are set while the program is bound; they map Texture0 to unit 0
+            // and Texture1 to unit 1.
+            Gl.glUniform1iARB(u_texture0,0);
+            Gl.glActiveTextureARB(33984);
+            Gl.glBindTexture(
+                3553,t1.Id);
+            Gl.glEnable(3553);
+            Gl.glUniform1iARB(u_texture1,1);
+            Gl.glActiveTextureARB(33985);
+            Gl.glBindTexture(3553,t2.Id);
+            Gl.glEnable(3553); // GL_TEXTURE_2D
+
+            Gl.glMatrixMode(5888); // GL_MODELVIEW
+            Gl.glLoadIdentity();
+            // Corners are issued counter-clockwise from bottom-left, and each vertex must follow
+            // its two texture coordinates because glVertex emits the current ones.
+            Gl.glBegin(7);
+            // Unit 0 carries the colour texture: u runs 0..1 across the quad and v is shifted by
+            // yofs, so with yofs = 0.25 the bottom edge samples v = 1.25 and the top v = 0.25.
+            Gl.glMultiTexCoord2dARB(33984,0.0d,yofs+1);
+    	    // Unit 1 carries the normal texture, shifted by both lXofs and lYofs, so the bump
+    	    // pattern can slide independently of the colour image.
+    	    Gl.glMultiTexCoord2dARB(33985,lXofs,lYofs+1);
+            Gl.glVertex2d(-1f,-1f);
+            Gl.glMultiTexCoord2dARB(33984,1,yofs+1);
+    	    Gl.glMultiTexCoord2dARB(33985,lXofs+1,lYofs+1);
+            Gl.glVertex2d(1f,-1f);
+            Gl.glMultiTexCoord2dARB(33984,1,yofs);
+    	    Gl.glMultiTexCoord2dARB(33985,lXofs+1,lYofs);
+            Gl.glVertex2d(1f,1f);
+            Gl.glMultiTexCoord2dARB(33984,0.0d,yofs);
+    	    Gl.glMultiTexCoord2dARB(33985,lXofs,lYofs);
+            Gl.glVertex2d(-1f,1f);
+            Gl.glEnd();
+
+            // Restores the matrix pushed above; the program is released and depth testing
+            // re-enabled so later effects draw as before.
+            Gl.glPopMatrix();
+            Gl.glUseProgramObjectARB(0);
+            Gl.glEnable(2929); // GL_DEPTH_TEST
+            return 0;
+        }
+
+        void InitPixelShader()
+        {
+            // Extension entry points must be loaded before any ARB shader call below, or those
+            // calls fail.
+            Tao.OpenGl.GlExtensionLoader.LoadAllExtensions();
+
+            string[] vert = readFile("data/pixelshaders/bump.vertex");
+            string[] frag = readFile("data/pixelshaders/bump.fragment");
+
+            int status;
+            int infolog;
+
+            p = Gl.glCreateProgramObjectARB();
+
+            handle1_frag = Gl.glCreateShaderObjectARB(Gl.GL_FRAGMENT_SHADER); //35632
+
+            int size = frag.Length;
+            Gl.glShaderSourceARB(handle1_frag, size, frag, null);
+            Gl.glCompileShaderARB(handle1_frag);
+
+            // On a failed compile the log and source are printed and an exception stops Init, so a
+            // broken shader never gets attached or linked.
+            Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_COMPILE_STATUS_ARB,out status);
+            Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infolog);
+            if (status == Gl.GL_FALSE) //Gl.GL_FALSE = 0
+            {
+                Console.WriteLine("Log Length:" + infolog);
+                PrintPixelshaderLog(handle1_frag);
+
+	            Console.WriteLine("Program:");
+                foreach (string st in frag)
+                    Console.WriteLine(st);
+
+                throw new Exception("fragment shader compile error");
+            }
+            Gl.glAttachObjectARB(p, handle1_frag);
+
+            handle1_vert = Gl.glCreateShaderObjectARB(Gl.GL_VERTEX_SHADER); //35633
+
+            size = vert.Length;
+            Gl.glShaderSourceARB(handle1_vert, size, vert, null);
+            Gl.glCompileShaderARB(handle1_vert);
+
+            Gl.glGetObjectParameterivARB(handle1_vert,Gl.GL_OBJECT_COMPILE_STATUS_ARB,out status);
+            Gl.glGetObjectParameterivARB(handle1_vert,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infolog);
+            if (status == Gl.GL_FALSE)
+            {
+               Console.WriteLine("Log Length:" + infolog);
+               PrintPixelshaderLog(handle1_vert);
+
+               foreach (string st in vert)
+                   Console.WriteLine(st);
+
+               throw new Exception("Vertex shader compile error");
+            }
+            Gl.glAttachObjectARB(p, handle1_vert);
+
+            Gl.glLinkProgramARB(p);
+
+            int linkvar;
+
+            Gl.glGetObjectParameterivARB(p,Gl.GL_OBJECT_LINK_STATUS_ARB,out linkvar);
+
+            // The link log is printed even on success, since it can carry warnings.
+            PrintPixelshaderLog(p);
+
+            if (linkvar == Gl.GL_FALSE)
+            {
+               throw new Exception("shader link error");
+            }
+
+            // A name missing from the linked program yields -1, and glUniform1iARB ignores that
+            // location.
+            u_texture0 = Gl.glGetUniformLocationARB(p, "Texture0");
+	        u_texture1 = Gl.glGetUniformLocationARB(p, "Texture1");
+        }
+
+
+        void PrintPixelshaderLog(int handle1)
+        {
+            int InfoLogLength;
+            Gl.glGetObjectParameterivARB(handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out InfoLogLength);
+
+            int charsWritten;
+            // The NUL-filled string only sizes an unmanaged buffer of InfoLogLength bytes for the
+            // driver to write into.
+            string infoLog = new string('\0',InfoLogLength);
+            IntPtr buffer = Marshal.StringToHGlobalAnsi(infoLog);
+            Gl.glGetInfoLogARB(handle1, InfoLogLength, out charsWritten, buffer);
+            string infoLog2 = Marshal.PtrToStringAnsi(buffer);
+
+            Console.WriteLine("GLSL Infolog ["+infoLog2+"]");
+        }
+
+        /// <summary>
+        /// Requires the three GLSL extensions and throws naming the first one missing.
+        /// </summary>
+        void checkShader(){
+            Console.WriteLine("shader language version: "+
+                            Marshal.PtrToStringAnsi(
+                                Gl.glGetString(Gl.GL_SHADING_LANGUAGE_VERSION_ARB)));
+
+	    bool result = Tao.OpenGl.GlExtensionLoader.IsExtensionSupported("GL_ARB_shading_language_100");
+            if(!result)
+                throw new Exception("i need GL_ARB_shading_language_100");
+	    result = Tao.OpenGl.GlExtensionLoader.IsExtensionSupported("GL_ARB_vertex_shader");
+            if(!result)
+                throw new Exception("i need GL_ARB_vertex_shader");
+	    result = Tao.OpenGl.GlExtensionLoader.IsExtensionSupported("GL_ARB_fragment_shader");
+            if(!result)
+                throw new Exception("i need GL_ARB_fragment_shader");
+	}
+    }
+}
