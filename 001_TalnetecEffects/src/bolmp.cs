@@ -2,17 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using Beat;
 using Tao.OpenGl;
 
-using Talnetec.UI;
-using sdljson;
 
-using Texture = Talnetec.UI.Texture;
+using Texture = Talnetec.Texture;
 
 namespace Talnetec.Effects
 {
-	public class bolmp : Talnetec.Effects.Effect
+	using Console = System.Console;
+	public class bolmp : Talnetec.Effect
 	{
 		int p,handle1_vert,handle1_frag;
 		Dictionary<string,int> Uniforms;
@@ -259,11 +257,9 @@ namespace Talnetec.Effects
 			int areallyexcessive;
 			// A buffer of len characters is allocated in unmanaged memory for the log to be
 			// written into, then freed after copying back.
-			string wtf = new string('\0',len);
-			IntPtr log = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(wtf);
+			var log = new System.Text.StringBuilder(len);
 			Gl.glGetInfoLogARB(handle1,len, out areallyexcessive, log);
-			string alsowtf = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(log);
-			System.Runtime.InteropServices.Marshal.FreeHGlobal(log);
+			string alsowtf = log.ToString();
 			Console.WriteLine("GLSL Infolog ["+alsowtf+"]");
 		}
 		
@@ -272,7 +268,7 @@ namespace Talnetec.Effects
 		/// </summary>
 		void checkShader()
 		{
-			string shaderversion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi (Gl.glGetString (Gl.GL_SHADING_LANGUAGE_VERSION_ARB));
+			string shaderversion = Gl.glGetString (Gl.GL_SHADING_LANGUAGE_VERSION_ARB);
 			Console.WriteLine("shader language version: " + shaderversion);
 			
 			///check for the extensions needed

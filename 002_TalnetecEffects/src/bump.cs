@@ -6,6 +6,7 @@ using Tao.OpenGl;
 
 namespace Talnetec.Effects
 {
+    using Console = System.Console;
     public class Bump : Effect
     {
         int p;
@@ -205,10 +206,9 @@ namespace Talnetec.Effects
             int charsWritten;
             // The NUL-filled string only sizes an unmanaged buffer of InfoLogLength bytes for the
             // driver to write into.
-            string infoLog = new string('\0',InfoLogLength);
-            IntPtr buffer = Marshal.StringToHGlobalAnsi(infoLog);
+            var buffer = new System.Text.StringBuilder(InfoLogLength);
             Gl.glGetInfoLogARB(handle1, InfoLogLength, out charsWritten, buffer);
-            string infoLog2 = Marshal.PtrToStringAnsi(buffer);
+            string infoLog2 = buffer.ToString();
 
             Console.WriteLine("GLSL Infolog ["+infoLog2+"]");
         }
@@ -218,8 +218,7 @@ namespace Talnetec.Effects
         /// </summary>
         void checkShader(){
             Console.WriteLine("shader language version: "+
-                            Marshal.PtrToStringAnsi(
-                                Gl.glGetString(Gl.GL_SHADING_LANGUAGE_VERSION_ARB)));
+                                Gl.glGetString(Gl.GL_SHADING_LANGUAGE_VERSION_ARB));
 
 	    bool result = Tao.OpenGl.GlExtensionLoader.IsExtensionSupported("GL_ARB_shading_language_100");
             if(!result)

@@ -5,6 +5,7 @@ using Tao.OpenGl;
 
 namespace Talnetec.Effects
 {
+    using Console = System.Console;
     /// <summary>
     /// Distort is an effect that distorts one image using the contents of another image.
     /// </summary>
@@ -208,11 +209,9 @@ void main(void)
             int length;
             // The buffer is sized from the reported log length, which includes the terminator. A
             // length of 0 gives an empty buffer.
-            string infolog = new string('\0', maxlenght);
-            IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(infolog);
-            Gl.glGetInfoLogARB(handle1, maxlenght, out length, ptr);
-            string ptrStr = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptr);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+            var infolog = new System.Text.StringBuilder(maxlenght);
+            Gl.glGetInfoLogARB(handle1, maxlenght, out length, infolog);
+            string ptrStr = infolog.ToString();
 
             Console.WriteLine("GLSL Infolog [" + ptrStr + "]");
 

@@ -1,9 +1,9 @@
 using System;
 using Tao.OpenGl;
 using Talnetec;
-using Talnetec.Math;
 
 namespace Talnetec.Effects {
+	using Console = System.Console;
 	/// <summary>
 	/// Implement the draw method of the effect class a gl_quadstrip, and you will get a 2d monitor restricted to the width/height of the quad strip. Internal resolution is calculated using the vertex z coordinates. (which can for example be abused for obtaining different alpha levels). The generation of strips is done inefficiently, this is just a work around for stuplid gl lighting artefacts
 	/// </summary>

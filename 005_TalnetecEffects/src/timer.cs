@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 
 namespace Talnetec.Effects {
+	using Console = System.Console;
 	public class Timer : Effect {
 		
 		/// <summary>

@@ -4,6 +4,7 @@ using Tao.OpenGl;
 
 
 namespace Talnetec.Effects{
+using Console = System.Console;
 public class BlurPixelshaded : Effect
 {
 	private Texture t;
@@ -208,17 +209,11 @@ private void PrintPixelshaderLog(int handle1)
          Gl.glGetObjectParameterivARB (handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out length );
          int fendmy_dummy;
          
-         // The info log needs a native buffer of length bytes; a string of that many nulls is
-         // marshalled to unmanaged memory only to get a buffer of the right size for
-         // glGetInfoLogARB to fill.
-         String info_log = new String((char)0x00,(int)length);
+         // The info log needs a buffer of length characters for glGetInfoLogARB to fill.
+         var info_log = new System.Text.StringBuilder(length);
+         Gl.glGetInfoLogARB ( handle1, length, out fendmy_dummy, info_log );
          
-         IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(info_log);
-         Gl.glGetInfoLogARB ( handle1, length, out fendmy_dummy, ptr );
-         
-         // PtrToStringAnsi stops at the first null, so only the text the driver wrote is returned;
-         // the HGlobal buffer is not freed here.
-         String info_logb = System.Runtime.InteropServices.Marshal.PtrToStringAnsi( ptr );
+         String info_logb = info_log.ToString();
 
          Console.WriteLine("GLSL Infolog [" + info_logb + "]");
 
@@ -229,7 +224,7 @@ private void PrintPixelshaderLog(int handle1)
 private void checkShader()
 {
 
-	Console.WriteLine("shader language version: " + System.Runtime.InteropServices.Marshal.PtrToStringAnsi(  Gl.glGetString( Gl.GL_SHADING_LANGUAGE_VERSION_ARB ) ) );
+	Console.WriteLine("shader language version: " + Gl.glGetString( Gl.GL_SHADING_LANGUAGE_VERSION_ARB ) );
 
 	bool b=GlExtensionLoader.IsExtensionSupported("GL_ARB_shading_language_100");
 	if(!b)

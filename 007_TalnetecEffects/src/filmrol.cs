@@ -1,10 +1,10 @@
 using System;
-using Armed;
 
 using Tao.OpenGl;
 
 namespace Talnetec.Effects
 {
+	using Console = System.Console;
 	public class FilmRol: Effect
 	{
 		public Parameter height = new Parameter("height of the filmrol", typeof(Parser), new Parser("1"));
@@ -25,10 +25,10 @@ namespace Talnetec.Effects
 		{
 			Texture tex = (Texture)texture.Value;
 			
-			((Parser)height.Value).SetVar(0,(double) timer.Value);
+			((Parser)this.height.Value).SetVar(0,(double) timer.Value);
 			((Parser)uofs.Value).SetVar(0,(double) timer.Value);
 			((Parser)yofs.Value).SetVar(0,(double) timer.Value);
-			((Parser)alpha.Value).SetVar(0,(double) timer.Value);
+			((Parser)this.alpha.Value).SetVar(0,(double) timer.Value);
 			((Parser)padding.Value).SetVar(0,(double) timer.Value);
 			
 			

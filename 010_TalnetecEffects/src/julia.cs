@@ -2,10 +2,12 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text;
 
 using Tao.OpenGl;
 
 namespace Talnetec.Effects {
+	using Console = System.Console;
 	public class Julia:Effect {
 		/// <summary>
 		/// Program object handle; 0 until Init runs, and 0 also selects fixed function.
@@ -129,7 +131,7 @@ namespace Talnetec.Effects {
 			Tao.OpenGl.Gl.glCompileShaderARB (handle1_frag);
 
 			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1_frag, Tao.OpenGl.Gl.GL_OBJECT_COMPILE_STATUS_ARB, out compiled);
-			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1_frag, Tao.OpenGl.Gl.GL_INFO_LOG_LENGTH_ARB, out infoLength);
+			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1_frag, Tao.OpenGl.Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out infoLength);
 
 			if (compiled == 0) {
 				Console.WriteLine ("Log Length:"+infoLength);
@@ -155,7 +157,7 @@ namespace Talnetec.Effects {
 			Tao.OpenGl.Gl.glCompileShaderARB (handle1_vert);
 
 			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1_vert, Tao.OpenGl.Gl.GL_OBJECT_COMPILE_STATUS_ARB, out compiled);
-			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1_vert, Tao.OpenGl.Gl.GL_INFO_LOG_LENGTH_ARB, out infoLength);
+			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1_vert, Tao.OpenGl.Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out infoLength);
 			if (compiled == 0) {
 				Console.WriteLine ("Log Length:"+infoLength);
 				PrintPixelshaderLog (handle1_vert);
@@ -194,22 +196,18 @@ namespace Talnetec.Effects {
 
 		private void PrintPixelshaderLog (int handle1) {
 			int infoLength;
-			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1, Tao.OpenGl.Gl.GL_INFO_LOG_LENGTH_ARB, out infoLength);
+			Tao.OpenGl.Gl.glGetObjectParameterivARB (handle1, Tao.OpenGl.Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out infoLength);
 			int length;
-			// The buffer must hold infoLength bytes, the terminator included, before
+			// The buffer must hold infoLength characters, the terminator included, before
 			// glGetInfoLogARB writes into it; zero gives an empty log.
-			string str = new string ('\0', infoLength);
-			IntPtr ptr = Marshal.StringToHGlobalAnsi (str);
-			Tao.OpenGl.Gl.glGetInfoLogARB (handle1, infoLength, out length, ptr);
-			string infoLog = Marshal.PtrToStringAnsi (ptr);
-			// Unmanaged memory from StringToHGlobalAnsi is freed here by hand, after the log has
-			// been copied out.
-			Marshal.FreeHGlobal (ptr);
+			StringBuilder str = new StringBuilder (infoLength);
+			Tao.OpenGl.Gl.glGetInfoLogARB (handle1, infoLength, out length, str);
+			string infoLog = str.ToString ();
 			Console.WriteLine ("GLSL Infolog [" + infoLog+"]");
 		}
 
 		private void checkShader() {
-			Console.WriteLine ("shader language version: "+Marshal.PtrToStringAnsi(Tao.OpenGl.Gl.glGetString (Tao.OpenGl.Gl.GL_SHADING_LANGUAGE_VERSION_ARB)));
+			Console.WriteLine ("shader language version: "+Tao.OpenGl.Gl.glGetString (Tao.OpenGl.Gl.GL_SHADING_LANGUAGE_VERSION_ARB));
 
 			// check support
 			bool supported = Tao.OpenGl.GlExtensionLoader.IsExtensionSupported ("GL_ARB_shading_language_100");

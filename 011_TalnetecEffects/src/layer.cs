@@ -2,6 +2,7 @@ using System;
 using Tao.OpenGl;
 using System.Runtime.CompilerServices;
 namespace Talnetec.Effects {
+	using Console = System.Console;
 	public class Layer:Effect {
 		public Parameter width=new Parameter("",typeof(Parser),new Parser("1"));
 		public Parameter height=new Parameter("",typeof(Parser),new Parser("1"));

@@ -6,10 +6,9 @@ namespace Talnetec{
     /// </summary>
     public class Exception : System.Exception{
 		/// <summary>
-		/// Writes the message to the console when constructed; the message is not passed to the
-		/// base exception.
+		/// Writes the message to the console when constructed.
 		/// </summary>
-		public Exception(string message){
+		public Exception(string message) : base(message){
             System.Console.WriteLine("thrown exception : "+message);
         }
     }

@@ -146,9 +146,9 @@ namespace Talnetec {
 			
 				  // These strings are read after SDL_SetVideoMode because glGetString needs a
 				  // current GL context.
-				  glVersion = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(Gl.glGetString(Gl.GL_VERSION)); 
-			videoCard = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(Gl.glGetString(Gl.GL_RENDERER)); 
-			vendor 	  = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(Gl.glGetString(Gl.GL_VENDOR));
+				  glVersion = Gl.glGetString(Gl.GL_VERSION); 
+			videoCard = Gl.glGetString(Gl.GL_RENDERER); 
+			vendor 	  = Gl.glGetString(Gl.GL_VENDOR);
 			
 			System.Console.WriteLine("GL_VERSION:"+glVersion); 
 			System.Console.WriteLine("GL_RENDERER:"+videoCard); 

@@ -24,7 +24,7 @@ namespace Talnetec
 	
 		public Effect ()
 		{
-			Console.WriteLine("effect contructor called");
+			System.Console.WriteLine("effect contructor called");
 			RenderTarget = null;
 			subEffects = new Dictionary<String, Effect> ();
 			parameters = new Dictionary<String, Parameter>();
@@ -92,7 +92,7 @@ namespace Talnetec
 			{
 				if(parameters[s].Value == null)
 				{
-					Console.WriteLine(this.Name +" "+ s + " is null!");
+					System.Console.WriteLine(this.Name +" "+ s + " is null!");
 					return false;
 				}
 			}

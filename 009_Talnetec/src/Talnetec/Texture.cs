@@ -228,12 +228,12 @@ namespace Talnetec
       }
       // Reads the SDL surface header from unmanaged memory to reach its size, format and pixel
       // pointer.
-      var surface = (Tao.Sdl.Sdl.SDL_Surface)System.Runtime.InteropServices.Marshal.PtrToStructure(image, typeof(Tao.Sdl.Sdl.SDL_Surface));
+      var surface = (SdlSurface)System.Runtime.InteropServices.Marshal.PtrToStructure(image, typeof(SdlSurface));
       console.WriteLine("H = " + surface.h);
 
       var textureFormat = 0;
 
-      var format = (Tao.Sdl.Sdl.SDL_PixelFormat)System.Runtime.InteropServices.Marshal.PtrToStructure(surface.format, typeof(Tao.Sdl.Sdl.SDL_PixelFormat));
+      var format = (SdlPixelFormat)System.Runtime.InteropServices.Marshal.PtrToStructure(surface.format, typeof(SdlPixelFormat));
       // Only 32 (RGBA) and 24 (RGB) bits per pixel map to a GL format; anything else throws before
       // any GL call.
       switch(format.BitsPerPixel)
@@ -255,6 +255,8 @@ namespace Talnetec
       generateId();
       Bind();
       console.WriteLine(surface.w + " " + surface.h + " " + textureFormat);
+      Width = surface.w;
+      Height = surface.h;
 
       // Mipmaps are built from the surface pixels, which must stay alive until this call returns.
       Tao.OpenGl.Glu.gluBuild2DMipmaps (Tao.OpenGl.Gl.GL_TEXTURE_2D, textureFormat, surface.w, surface.h, textureFormat, Tao.OpenGl.Gl.GL_UNSIGNED_BYTE, surface.pixels);
@@ -266,6 +268,26 @@ namespace Talnetec
 
 
 
+    }
+    /// <summary>
+    /// The head of SDL 1.2's SDL_Surface, laid out as SDL lays it on 32 and 64-bit machines alike;
+    /// Tao's own struct is packed to 4 bytes and misreads format on 64-bit machines.
+    /// </summary>
+    struct SdlSurface
+    {
+      public uint flags;
+      public IntPtr format;
+      public int w, h;
+      public ushort pitch;
+      public IntPtr pixels;
+    }
+    /// <summary>
+    /// The head of SDL 1.2's SDL_PixelFormat.
+    /// </summary>
+    struct SdlPixelFormat
+    {
+      public IntPtr palette;
+      public byte BitsPerPixel;
     }
     public void Load(string filename)
     {
