@@ -185,7 +185,7 @@ public class FontBitmapped{
 
 
     /// <summary>
-    /// The x, y and text arguments are not used; fixed strings are drawn at fixed raster positions.
+    /// Draws text with its raster position at (x, y) of an 80x50 grid over the viewport.
     /// </summary>
     public void Write(int x,int y,string text)
     {
@@ -200,10 +200,8 @@ public class FontBitmapped{
       // Clears the colour buffer, so the text replaces whatever was on screen.
       Gl.glClear(Gl.GL_COLOR_BUFFER_BIT);
       Gl.glColor3fv(col);
-      Gl.glRasterPos2i(20, 60);
-      PrintString("GUIDELINE RULES THE DEMOSCENE");
-      Gl.glRasterPos2i(20, 40);
-      PrintString("OVER A LAZY DOG");
+      Gl.glRasterPos2i(x, y);
+      PrintString(text);
       Gl.glFlush();
       Gl.glPopMatrix();
     }

@@ -62,12 +62,12 @@ namespace Talnetec
     static List<Texture> textures = new List<Texture>();
     public static int count = 0;
     /// <summary>
-    /// Width and height are not applied; this only creates and registers an empty texture.
+    /// Creates and registers an empty texture of the given size.
     /// </summary>
     public static Texture GetTexture(string name, int w, int h)
     {
 
-      var texture = new Texture();
+      var texture = new Texture(w, h);
       count++;
       texture.Name = name;
 

@@ -150,8 +150,7 @@ namespace Talnetec.Math3d
 		}
 		public void MoveForward(double Distance)
 		{
-			// Positive distances move against Direction.
-			Position -= Direction *Distance;
+			Position += Direction *Distance;
 		}
 		public void StrafeRight(double Distance)
 		{

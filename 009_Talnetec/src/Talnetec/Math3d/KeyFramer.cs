@@ -247,7 +247,7 @@ namespace Talnetec.Math3d
 
 		public Vertex Lookat(double k)
 		{
-			k *= position.Count - 1;
+			k *= lookAt.Count - 1;
 			int x = (int)k;
 			double _t = k - x;
 			return CatmullRomSpline(
@@ -283,7 +283,7 @@ namespace Talnetec.Math3d
 
 		public double Roll(double k)
 		{
-			k *= roll.Count;
+			k *= roll.Count - 1;
 			int x = (int)k;
 			double _t = k - x;
 			return CatmullRomSpline(

@@ -51,7 +51,7 @@ namespace Talnetec.Mesh
 			Name = input.ReadString();
 			console.WriteLine("BAAAAA" + Name);
 			DiffuseMap = new Texture();
-			DiffuseMap.Deserialise(input);
+			DiffuseMap = (Texture)DiffuseMap.Deserialise(input);
 			return this;
 		}
 		public void Serialise(BinaryWriter output)
