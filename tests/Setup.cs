@@ -4,12 +4,13 @@ using System.Reflection;
 using System.Threading;
 using NUnit.Framework;
 using Tao.OpenGl;
+using Tao.Sdl;
 
 namespace Talnetec.Tests
 {
 	/// <summary>
 	/// Starts the engine once for all tests as KickStart.Main does: invariant culture, then
-	/// Core.Init (window, plug-ins from data/effects, data/configuration.xml).
+	/// Core.Init (window, plug-ins from data/effects, data/configuration.xml); quits SDL after.
 	/// </summary>
 	[SetUpFixture]
 	public class Setup
@@ -19,6 +20,12 @@ namespace Talnetec.Tests
 		{
 			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			Core.Init();
+		}
+
+		[TearDown]
+		public void Quit()
+		{
+			Sdl.SDL_Quit();
 		}
 	}
 
@@ -31,6 +38,11 @@ namespace Talnetec.Tests
 		{
 			EffectManager manager = new EffectManager();
 			manager.LoadAllModules("data/effects");
+			return LoadScript(filename, manager);
+		}
+
+		public static EffectManager LoadScript(string filename, EffectManager manager)
+		{
 			Type type = typeof(Core).Assembly.GetType("Talnetec.Script");
 			object script = Activator.CreateInstance(type);
 			type.GetField("effectManager").SetValue(script, manager);

@@ -46,5 +46,14 @@ namespace Talnetec.Tests
 			Demo.AssertColour(255, 0, 0, Demo.DrawAt(manager, 4.5, 400, 300));
 			Demo.AssertColour(0, 0, 0, Demo.Pixel(5, 5));
 		}
+
+		[Test]
+		public void DistortShiftsTheImageByItsDistortionMap()
+		{
+			// Left half black, right half white: a flat (grey) map shifts nothing, a red one
+			// shifts u by 0.4 * (0.5 - 1).
+			Demo.AssertColour(255, 255, 255, Demo.DrawAt(manager, 6.5, 480, 300));
+			Demo.AssertColour(0, 0, 0, Demo.DrawAt(manager, 7.5, 480, 300));
+		}
 	}
 }

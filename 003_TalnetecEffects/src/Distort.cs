@@ -249,6 +249,11 @@ void main(void)
 
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, input.Id);
             Gl.glEnable(Gl.GL_TEXTURE_2D);
+            // and the distortion map to unit 1
+            Gl.glUniform1iARB(u_texture1, 1);
+            Gl.glActiveTextureARB(Gl.GL_TEXTURE1);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D, ((Texture)distortMap.Value).Id);
+            Gl.glActiveTextureARB(Gl.GL_TEXTURE0);
             Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
             Gl.glBegin(Gl.GL_QUADS);

@@ -12,7 +12,7 @@ public class Synchronizer
 	public Hashtable Samples;
 	public Synchronizer(Hashtable samples)
 	{
-		// Room for channels 0 to 254; id 255 passes the check below but is out of range.
+		// Room for channels 0 to 254.
 		TimeMatrix=new double[255][];	
 		
 		Samples=samples;
@@ -40,7 +40,7 @@ public class Synchronizer
         foreach (XmlNode nodeChannel in rootNodes) {
             
             i= Convert.ToInt32(nodeChannel.Attributes.GetNamedItem("id").InnerText);
-            if (i>255)
+            if (i>=255)
             {
             	throw new Exception("max # of channels is 255");
             }
@@ -82,7 +82,7 @@ public class Synchronizer
         		int start=0;
         		// Finds the last event at or before time: times 1, 3, 6 at time 4 pick 3, so the
         		// sample becomes 1.
-        		while (start<TimeMatrix[i].Length-1 && time>TimeMatrix[i][start+1]) {
+        		while (start<TimeMatrix[i].Length-1 && time>=TimeMatrix[i][start+1]) {
 					start++;
         		}
 				// Before the first event the value is negative; a channel with no events throws on

@@ -193,12 +193,11 @@ namespace Talnetec{
 			Gl.glClear( Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT);
 			
 			
-			// Effects with a render target are visited again here as well, so they are drawn to
-			// the screen too when visible.
+			// Effects with a render target drew into their texture above, not to the screen.
 			foreach(Effect e in Effects){
 				Effect effect=e;
 				
-				if (effect.Visable(now)) {
+				if (effect.RenderTarget==null && effect.Visable(now)) {
 					Gl.glPushAttrib(-1);
 					Draw(effect);
 					

@@ -118,6 +118,11 @@ namespace Talnetec {
 			
 			Core.Video.Play(sc.effectManager);
 			Core.Music.Stop();
+			// The effects are let go and finalized here, while the console can still take their
+			// last words.
+			Core.EffectManager.Effects.Clear();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			TextureManager.DestroyAllTextures();
 			Sdl.SDL_Quit();
 			

@@ -11,6 +11,9 @@ namespace Talnetec{
 
 		bool seeked = false;
 		
+		// Held while the music plays, so the mixer's callback is not collected.
+		SdlMixer.MusicFinishedDelegate finish_handler;
+		
 		public void UpdateSamples()
 	    {
 
@@ -82,7 +85,8 @@ namespace Talnetec{
 		
 		public void Play(string fileName) {	
 			IntPtr music_obj = SdlMixer.Mix_LoadMUS(fileName);
-			SdlMixer.MusicFinishedDelegate finish_handler=MusicFinished;
+			finish_handler=MusicFinished;
+			SdlMixer.Mix_HookMusicFinished(finish_handler);
 
 			// start the music
 			start=DateTime.Now;//really suck thisone.....
@@ -95,6 +99,7 @@ namespace Talnetec{
 		
 		public void Stop()
 		{
+			SdlMixer.Mix_HaltMusic();
 		}
 		
 		public void MusicFinished()

@@ -137,6 +137,8 @@ namespace Talnetec {
 		}
 
 		public override void resize() {
+			// Configuration sets width and height one by one: no mode is set while one is still 0.
+			if (Width == 0 || Height == 0) return;
 			System.Console.WriteLine("resizing to "+Width+"x"+Height);
 			int flags = Sdl.SDL_OPENGL | Sdl.SDL_DOUBLEBUF;
 			if (FullScreen) flags = flags | Sdl.SDL_FULLSCREEN;
