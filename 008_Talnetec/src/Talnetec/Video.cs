@@ -140,7 +140,7 @@ namespace Talnetec {
 			// Configuration sets width and height one by one: no mode is set while one is still 0.
 			if (Width == 0 || Height == 0) return;
 			System.Console.WriteLine("resizing to "+Width+"x"+Height);
-			int flags = Sdl.SDL_OPENGL | Sdl.SDL_DOUBLEBUF;
+			int flags = Sdl.SDL_OPENGL | Sdl.SDL_DOUBLEBUF | Sdl.SDL_RESIZABLE;
 			if (FullScreen) flags = flags | Sdl.SDL_FULLSCREEN;
 			Sdl.SDL_SetVideoMode(Width, Height, 0, flags); 
 				  
