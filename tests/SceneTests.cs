@@ -26,6 +26,11 @@ namespace Talnetec.Tests
 			Assert.AreEqual("(20,-100,0)", path.Position(1).ToString());
 			Assert.AreEqual("(0,0,0)", path.Lookat(0.5).ToString());
 
+			// The file is opened for reading only, so a new loader reads it again.
+			loader = new Loader_xml();
+			loader.DataDir = "tests/data/";
+			Assert.AreEqual(1, loader.Load(filename).Meshes.Count);
+
 			Exception e = Assert.Throws<Exception>(delegate { scene.SelectCamera("Camera02"); });
 			StringAssert.Contains("Camera02", e.Message);
 		}

@@ -319,13 +319,13 @@ namespace Talnetec.Mesh.Loader
                 // DataDir.
                 case ".gz" :
                 {
-                   Stream file = new FileStream(DataDir + filename, FileMode.Open);
+                   Stream file = new FileStream(DataDir + filename, FileMode.Open, FileAccess.Read);
                    GZipStream instrm = new GZipStream(file, CompressionMode.Decompress, false) ;
                    doc.Load(instrm);
                 } break ;
                 default :
                 {
-                   Stream file = new FileStream(DataDir + filename, FileMode.Open);
+                   Stream file = new FileStream(DataDir + filename, FileMode.Open, FileAccess.Read);
                    doc.Load(file);
                 }break ;
             }//switch 
