@@ -73,9 +73,10 @@ namespace Talnetec
 		public void Wrote(string s)
 		{
 			WroteEventArgs e = new WroteEventArgs(s);
-			// Copying the shared delegate to a local keeps the null check and the call on the same
-			// list if a handler is removed meanwhile. Subscribers always receive a null sender.
-			WroteEventHandler handlers = sharedHandlers;
+			// Copying the shared and this console's delegates to a local keeps the null check and the
+			// call on the same list if a handler is removed meanwhile. Subscribers always receive a
+			// null sender.
+			WroteEventHandler handlers = sharedHandlers + instanceHandlers;
 			if (handlers != null)
 				handlers(null,e);
 		}
