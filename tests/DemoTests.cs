@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using NUnit.Framework;
 using Tao.Sdl;
 
@@ -85,6 +86,8 @@ namespace Talnetec.Tests
 				while (Sdl.SDL_PollEvent(out evt) != 0) {
 				}
 			}
+			// Each new mode keeps the window resizable by its user (flags are the surface's first field).
+			Assert.AreEqual(Sdl.SDL_RESIZABLE, Marshal.ReadInt32(Sdl.SDL_GetVideoSurface()) & Sdl.SDL_RESIZABLE);
 		}
 
 		[Test]
@@ -106,10 +109,13 @@ namespace Talnetec.Tests
 			double progress = KickStart.Progress;
 			Console.GeneralWroteEvent += handler;
 			Console.GeneralWroteEvent += new Console.WroteEventHandler(KickStart.Drawthingy);
-			new Console("test").WriteLine("loading");
+			Console console = new Console("test");
+			console.WroteEvent += handler;
+			console.WriteLine("loading");
 			Console.GeneralWroteEvent -= new Console.WroteEventHandler(KickStart.Drawthingy);
 			Console.GeneralWroteEvent -= handler;
-			Assert.AreEqual(new string[] { "loading" }, wrote.ToArray());
+			// The shared subscribers and the console's own each receive the write.
+			Assert.AreEqual(new string[] { "loading", "loading" }, wrote.ToArray());
 			Assert.AreEqual(progress + 0.1, KickStart.Progress, 1e-9);
 		}
 	}
