@@ -255,8 +255,7 @@ namespace Talnetec.Effects
 			int len;
 			Gl.glGetObjectParameterivARB(handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out len);
 			int areallyexcessive;
-			// A buffer of len characters is allocated in unmanaged memory for the log to be
-			// written into, then freed after copying back.
+			// A buffer of len characters for the log to be written into.
 			var log = new System.Text.StringBuilder(len);
 			Gl.glGetInfoLogARB(handle1,len, out areallyexcessive, log);
 			string alsowtf = log.ToString();

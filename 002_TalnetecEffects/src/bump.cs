@@ -204,8 +204,7 @@ namespace Talnetec.Effects
             Gl.glGetObjectParameterivARB(handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out InfoLogLength);
 
             int charsWritten;
-            // The NUL-filled string only sizes an unmanaged buffer of InfoLogLength bytes for the
-            // driver to write into.
+            // A buffer of InfoLogLength characters for the driver to write into.
             var buffer = new System.Text.StringBuilder(InfoLogLength);
             Gl.glGetInfoLogARB(handle1, InfoLogLength, out charsWritten, buffer);
             string infoLog2 = buffer.ToString();
