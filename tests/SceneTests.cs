@@ -26,10 +26,12 @@ namespace Talnetec.Tests
 			Assert.AreEqual("(20,-100,0)", path.Position(1).ToString());
 			Assert.AreEqual("(0,0,0)", path.Lookat(0.5).ToString());
 
-			// The file is opened for reading only, so a new loader reads it again.
+			// The file is opened for reading only and closed, so a new loader reads it again and
+			// nothing holds it open.
 			loader = new Loader_xml();
 			loader.DataDir = "tests/data/";
 			Assert.AreEqual(1, loader.Load(filename).Meshes.Count);
+			new System.IO.FileStream("tests/data/" + filename, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite).Close();
 
 			Exception e = Assert.Throws<Exception>(delegate { scene.SelectCamera("Camera02"); });
 			StringAssert.Contains("Camera02", e.Message);

@@ -322,11 +322,13 @@ namespace Talnetec.Mesh.Loader
                    Stream file = new FileStream(DataDir + filename, FileMode.Open, FileAccess.Read);
                    GZipStream instrm = new GZipStream(file, CompressionMode.Decompress, false) ;
                    doc.Load(instrm);
+                   instrm.Close();
                 } break ;
                 default :
                 {
                    Stream file = new FileStream(DataDir + filename, FileMode.Open, FileAccess.Read);
                    doc.Load(file);
+                   file.Close();
                 }break ;
             }//switch 
             XmlNodeList root  ;
