@@ -5,6 +5,7 @@ namespace Talnetec.Tests
 {
 	/// <summary>
 	/// The effects that draw with the shaders in data/pixelshaders, made by tests/data/effects.xml.
+	/// Each fragment shader starts with a // comment, which compiles only if its newline is kept.
 	/// </summary>
 	[TestFixture]
 	public class ShaderEffectTests

@@ -53,9 +53,9 @@ namespace Talnetec.Effects
 			string line;
 			while ((line = tr.ReadLine()) != null)
 			{
-				// Each line gets a trailing NUL so the GL source array reads each entry as a
-				// terminated string when the length array passed is null.
-				line = line + "\0";
+				// Each line keeps its newline and gets a trailing NUL so the GL source array reads
+				// each entry as a terminated string when the length array passed is null.
+				line = line + "\n\0";
 				buffer.Add(line);
 			}
 			tr.Close();

@@ -43,12 +43,13 @@ namespace Talnetec.Effects
             String line;
             while ((line = textreader.ReadLine()) != null)
             {
-                // Each line gets an explicit NUL terminator before it is handed to
-                // glShaderSourceARB with a null length array, which reads every string up to its
-                // terminator.
-                line = line + "\0";
+                // Each line keeps its newline and gets an explicit NUL terminator before it is
+                // handed to glShaderSourceARB with a null length array, which reads every string
+                // up to its terminator.
+                line = line + "\n\0";
                 arl.Add(line);
             }
+            textreader.Close();
             return (string[]) arl.ToArray(typeof(string)); 
         }
 

@@ -45,12 +45,13 @@ private string[] readFile(string filename)
 
          while ((line = tr.ReadLine()) != null)
          {
-             // Each line gets a terminating '\0' so every string passed to glShaderSourceARB with
-             // a null length array is read as a complete line on its own; lines are not joined, so
-             // nothing here depends on keeping newlines.
-             line += '\0';
+             // Each line keeps its newline, so a // comment or # line ends with it, and gets a
+             // terminating '\0' so every string passed to glShaderSourceARB with a null length
+             // array is read up to it.
+             line += "\n\0";
              shader_source.Add(line);
          }
+         tr.Close();
          
          return (string[]) shader_source.ToArray(typeof(string));
 }

@@ -40,9 +40,9 @@ namespace Talnetec.Effects {
 			TextReader tr = new StreamReader (filename);
 			string line;
 			while ((line = tr.ReadLine()) != null) {
-				// Each line gets its own terminator because glShaderSourceARB is given a null
-				// length array, so each string is read up to a null character.
-				line += "\0";
+				// Each line keeps its newline and gets its own terminator because glShaderSourceARB
+				// is given a null length array, so each string is read up to a null character.
+				line += "\n\0";
 				list.Add (line);
 			}
 			tr.Close ();
