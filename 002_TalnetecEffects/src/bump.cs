@@ -70,9 +70,6 @@ namespace Talnetec.Effects
             Gl.glDisable(2929); // GL_DEPTH_TEST
             Gl.glPushMatrix();
             Gl.glLoadIdentity();
-            // The x and y formulas are evaluated again here, so the quad is translated by the same
-            // offsets that shift the normal map, provided Calculate has no side effects.
-            Gl.glTranslated(((Parser)x.Value).Calculate(),((Parser)y.Value).Calculate(),0);
    	    Gl.glClear(16384 | 512 | 256);
             // This binds to whichever texture unit was active before, so with a stale active unit
             // it changes that unit, not unit 0.
@@ -92,6 +89,9 @@ namespace Talnetec.Effects
 
             Gl.glMatrixMode(5888); // GL_MODELVIEW
             Gl.glLoadIdentity();
+            // The x and y formulas are evaluated again here, so the quad is translated by the same
+            // offsets that shift the normal map, provided Calculate has no side effects.
+            Gl.glTranslated(((Parser)x.Value).Calculate(),((Parser)y.Value).Calculate(),0);
             // Corners are issued counter-clockwise from bottom-left, and each vertex must follow
             // its two texture coordinates because glVertex emits the current ones.
             Gl.glBegin(7);
