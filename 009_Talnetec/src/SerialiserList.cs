@@ -12,7 +12,7 @@ static class SerialiserList
 		List<T> list = new List<T>();
 		while(size>0) {
 			var t = (new T());
-			t.Deserialise(input);
+			t = (T)t.Deserialise(input);
 			list.Add(t);
 			size--;
 		}
