@@ -50,8 +50,8 @@ namespace Talnetec {
 			
 			double startX = 0.7;
 			// Bar end bounces: Progress 0 gives -0.7, 125 gives 0.7, 250 back to -0.7, so it
-			// sweeps in a triangle wave.
-			double endX   = (1 - Math.Abs((Progress /250)*2 - 1)) * 2 * startX - startX;
+			// sweeps in a triangle wave, again every 250.
+			double endX   = (1 - Math.Abs(((Progress % 250) /250)*2 - 1)) * 2 * startX - startX;
 			
 			// background
 			Gl.glColor4d(0.8862745098039215, 0.7215686274509804, 0.19607843137254902, 0.3);
