@@ -89,12 +89,12 @@ namespace Talnetec
     }
     public static void DestroyAllTextures()
     {
-      // Iterates the list, not the name dictionary, so registered textures are not visited here.
-      foreach(var item in textures)
+      // Destroys every registered texture and empties the registry.
+      foreach(var item in Textures.Values)
       {
         item.Destroy();
       }
-      textures = new List<Texture>();
+      Textures = new Dictionary<string, Texture>();
 
     }
   }
@@ -246,6 +246,7 @@ namespace Talnetec
 
           break;
         default:
+          Sdl.SDL_FreeSurface(image);
           throw new System.Exception("bits per pixel " + format.BitsPerPixel + " not suppooeruto");
       }
 
@@ -263,7 +264,7 @@ namespace Talnetec
       Gl.glTexParameteri (Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MIN_FILTER, Gl.GL_LINEAR_MIPMAP_LINEAR);
       Gl.glTexParameteri (Gl.GL_TEXTURE_2D, Gl.GL_TEXTURE_MAG_FILTER, Gl.GL_LINEAR);
 
-      // The surface is freed only after upload; an exception earlier leaves it unfreed.
+      // The surface is freed only after upload.
       Sdl.SDL_FreeSurface(image);
 
 
