@@ -23,8 +23,8 @@ namespace Talnetec
 		
 		public Console()
 		{
-			// Each parameterless instance adds printToConsole again, so it runs once per such
-			// instance on every write.
+			// printToConsole is held once, however many parameterless instances are made.
+			sharedHandlers -= new WroteEventHandler(printToConsole);
 			sharedHandlers += new WroteEventHandler(printToConsole);
 			Count++;
 			this.name = "console #"+Count;
