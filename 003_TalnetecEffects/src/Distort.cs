@@ -106,11 +106,12 @@ void main(void)
 
             while ((line = r.ReadLine()) != null)
             {
-                // Each line gets a trailing NUL so it can be handed to glShaderSourceARB as a
-                // separate source string.
-                line += '\0';
+                // Each line keeps its newline and gets a trailing NUL so it can be handed to
+                // glShaderSourceARB as a separate source string.
+                line += "\n\0";
                 st.Add(line);
             }
+            r.Close();
 
             return (string[])st.ToArray(typeof(string));
         }
