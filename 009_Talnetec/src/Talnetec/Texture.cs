@@ -296,6 +296,8 @@ namespace Talnetec
     }
     public void Destroy()
     {
+      Active = false;
+      Gl.glDeleteTextures(1, ref Id);
     }
 
     ~Texture()
