@@ -1,9 +1,9 @@
-# Builds the engine (008, 009) into Talnetec.exe at the root, where the demo runs, and the effect
-# plug-ins (001-007, 010-012) into data/effects, where EffectManager loads them.
+# Builds the engine (Talnetec) into Talnetec.exe at the root, where the demo runs, and the effect
+# plug-ins (TalnetecEffects) into data/effects, where EffectManager loads them.
 MCS = mcs -nologo -debug
 REFS = $(shell pkg-config --libs tao-opengl tao-sdl) -r:System.Drawing -r:System.Xml
-ENGINE_SRC = $(shell find 008_Talnetec 009_Talnetec -name '*.cs')
-EFFECTS_SRC = $(shell find 00[1-7]_TalnetecEffects 01[01]_TalnetecEffects 012_Talnetec -name '*.cs')
+ENGINE_SRC = $(shell find Talnetec -name '*.cs')
+EFFECTS_SRC = $(shell find TalnetecEffects -name '*.cs')
 TESTS_SRC = $(wildcard tests/*.cs)
 EFFECTS = data/effects/TalnetecEffects.dll
 
