@@ -67,49 +67,48 @@ namespace Talnetec.Effects
 	    lXofs = ((Parser)x.Value).Calculate();
 	    lYofs = ((Parser)y.Value).Calculate();
 	    yofs = ((Parser)par_yofs.Value).Calculate();
-            Gl.glDisable(2929); // GL_DEPTH_TEST
+            Gl.glDisable(Gl.GL_DEPTH_TEST);
             Gl.glPushMatrix();
             Gl.glLoadIdentity();
-   	    Gl.glClear(16384 | 512 | 256);
+   	    Gl.glClear(Gl.GL_COLOR_BUFFER_BIT | Gl.GL_ACCUM_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT);
             // This binds to whichever texture unit was active before, so with a stale active unit
             // it changes that unit, not unit 0.
-            Gl.glBindTexture(3553,t1.Id);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D,t1.Id);
             Gl.glUseProgramObjectARB(p);
             // The sampler uniforms are set while the program is bound; they map Texture0 to unit 0
             // and Texture1 to unit 1.
             Gl.glUniform1iARB(u_texture0,0);
-            Gl.glActiveTextureARB(33984);
-            Gl.glBindTexture(
-                3553,t1.Id);
-            Gl.glEnable(3553);
+            Gl.glActiveTextureARB(Gl.GL_TEXTURE0_ARB);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D,t1.Id);
+            Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glUniform1iARB(u_texture1,1);
-            Gl.glActiveTextureARB(33985);
-            Gl.glBindTexture(3553,t2.Id);
-            Gl.glEnable(3553); // GL_TEXTURE_2D
+            Gl.glActiveTextureARB(Gl.GL_TEXTURE1_ARB);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D,t2.Id);
+            Gl.glEnable(Gl.GL_TEXTURE_2D);
 
-            Gl.glMatrixMode(5888); // GL_MODELVIEW
+            Gl.glMatrixMode(Gl.GL_MODELVIEW);
             Gl.glLoadIdentity();
             // The x and y formulas are evaluated again here, so the quad is translated by the same
             // offsets that shift the normal map, provided Calculate has no side effects.
             Gl.glTranslated(((Parser)x.Value).Calculate(),((Parser)y.Value).Calculate(),0);
             // Corners are issued counter-clockwise from bottom-left, and each vertex must follow
             // its two texture coordinates because glVertex emits the current ones.
-            Gl.glBegin(7);
+            Gl.glBegin(Gl.GL_QUADS);
             // Unit 0 carries the colour texture: u runs 0..1 across the quad and v is shifted by
             // yofs, so with yofs = 0.25 the bottom edge samples v = 1.25 and the top v = 0.25.
-            Gl.glMultiTexCoord2dARB(33984,0.0d,yofs+1);
+            Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE0_ARB,0.0d,yofs+1);
     	    // Unit 1 carries the normal texture, shifted by both lXofs and lYofs, so the bump
     	    // pattern can slide independently of the colour image.
-    	    Gl.glMultiTexCoord2dARB(33985,lXofs,lYofs+1);
+    	    Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE1_ARB,lXofs,lYofs+1);
             Gl.glVertex2d(-1f,-1f);
-            Gl.glMultiTexCoord2dARB(33984,1,yofs+1);
-    	    Gl.glMultiTexCoord2dARB(33985,lXofs+1,lYofs+1);
+            Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE0_ARB,1,yofs+1);
+    	    Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE1_ARB,lXofs+1,lYofs+1);
             Gl.glVertex2d(1f,-1f);
-            Gl.glMultiTexCoord2dARB(33984,1,yofs);
-    	    Gl.glMultiTexCoord2dARB(33985,lXofs+1,lYofs);
+            Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE0_ARB,1,yofs);
+    	    Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE1_ARB,lXofs+1,lYofs);
             Gl.glVertex2d(1f,1f);
-            Gl.glMultiTexCoord2dARB(33984,0.0d,yofs);
-    	    Gl.glMultiTexCoord2dARB(33985,lXofs,lYofs);
+            Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE0_ARB,0.0d,yofs);
+    	    Gl.glMultiTexCoord2dARB(Gl.GL_TEXTURE1_ARB,lXofs,lYofs);
             Gl.glVertex2d(-1f,1f);
             Gl.glEnd();
 
@@ -117,7 +116,7 @@ namespace Talnetec.Effects
             // re-enabled so later effects draw as before.
             Gl.glPopMatrix();
             Gl.glUseProgramObjectARB(0);
-            Gl.glEnable(2929); // GL_DEPTH_TEST
+            Gl.glEnable(Gl.GL_DEPTH_TEST);
             return 0;
         }
 
@@ -135,7 +134,7 @@ namespace Talnetec.Effects
 
             p = Gl.glCreateProgramObjectARB();
 
-            handle1_frag = Gl.glCreateShaderObjectARB(Gl.GL_FRAGMENT_SHADER); //35632
+            handle1_frag = Gl.glCreateShaderObjectARB(Gl.GL_FRAGMENT_SHADER);
 
             int size = frag.Length;
             Gl.glShaderSourceARB(handle1_frag, size, frag, null);
@@ -145,7 +144,7 @@ namespace Talnetec.Effects
             // broken shader never gets attached or linked.
             Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_COMPILE_STATUS_ARB,out status);
             Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infolog);
-            if (status == Gl.GL_FALSE) //Gl.GL_FALSE = 0
+            if (status == Gl.GL_FALSE)
             {
                 Console.WriteLine("Log Length:" + infolog);
                 PrintPixelshaderLog(handle1_frag);
@@ -158,7 +157,7 @@ namespace Talnetec.Effects
             }
             Gl.glAttachObjectARB(p, handle1_frag);
 
-            handle1_vert = Gl.glCreateShaderObjectARB(Gl.GL_VERTEX_SHADER); //35633
+            handle1_vert = Gl.glCreateShaderObjectARB(Gl.GL_VERTEX_SHADER);
 
             size = vert.Length;
             Gl.glShaderSourceARB(handle1_vert, size, vert, null);
