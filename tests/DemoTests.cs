@@ -108,11 +108,11 @@ namespace Talnetec.Tests
 			KickStart.Background = KickStart.Spinner = TextureManager.GetNewTexture("test-loading");
 			double progress = KickStart.Progress;
 			Console.GeneralWroteEvent += handler;
-			Console.GeneralWroteEvent += new Console.WroteEventHandler(KickStart.Drawthingy);
+			Console.GeneralWroteEvent += new Console.WroteEventHandler(KickStart.DrawLoadingScreen);
 			Console console = new Console("test");
 			console.WroteEvent += handler;
 			console.WriteLine("loading");
-			Console.GeneralWroteEvent -= new Console.WroteEventHandler(KickStart.Drawthingy);
+			Console.GeneralWroteEvent -= new Console.WroteEventHandler(KickStart.DrawLoadingScreen);
 			Console.GeneralWroteEvent -= handler;
 			// The shared subscribers and the console's own each receive the write.
 			Assert.AreEqual(new string[] { "loading", "loading" }, wrote.ToArray());

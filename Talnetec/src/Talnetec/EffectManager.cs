@@ -24,12 +24,12 @@ namespace Talnetec{
             effect_types=new Dictionary<string,Type>();
             GlErrors=new Dictionary<int, string>();
             
-            GlErrors.Add(0x0500,"GL_INVALID_ENUM");
-            GlErrors.Add(0x0501,"GL_INVALID_VALUE");
-            GlErrors.Add(0x0502,"GL_INVALID_OPERATION");
-            GlErrors.Add(0x0503,"GL_STACK_OVERFLOW");
-            GlErrors.Add(0x0504,"GL_STACK_UNDERFLOW");
-            GlErrors.Add(0x0505,"GL_OUT_OF_MEMORY");
+            GlErrors.Add(Gl.GL_INVALID_ENUM,"GL_INVALID_ENUM");
+            GlErrors.Add(Gl.GL_INVALID_VALUE,"GL_INVALID_VALUE");
+            GlErrors.Add(Gl.GL_INVALID_OPERATION,"GL_INVALID_OPERATION");
+            GlErrors.Add(Gl.GL_STACK_OVERFLOW,"GL_STACK_OVERFLOW");
+            GlErrors.Add(Gl.GL_STACK_UNDERFLOW,"GL_STACK_UNDERFLOW");
+            GlErrors.Add(Gl.GL_OUT_OF_MEMORY,"GL_OUT_OF_MEMORY");
             
             ResetTimer();
         }
@@ -48,13 +48,13 @@ namespace Talnetec{
 				
 				console.Write("parameters:");
 				
-				Dictionary<string, Parameter> test = effect.Parameters();
-				foreach(string scheisse in test.Keys){
-					console.Write("\t"+scheisse+test[scheisse]);
+				Dictionary<string, Parameter> parameters = effect.Parameters();
+				foreach(string parameter in parameters.Keys){
+					console.Write("\t"+parameter+parameters[parameter]);
 				}
                 return effect;
             }else{
-                throw new Exception(("unknown effect: "+name));
+                throw new Exception("unknown effect: "+name);
             }
         }
         
@@ -153,32 +153,30 @@ namespace Talnetec{
 			
 			// Groups visible effects by render target so each texture is cleared once and all its
 			// effects draw before a single copy.
-			Dictionary<Texture,List<Effect>> textureStuff=new Dictionary<Texture,List<Effect>>();
-			foreach ( Effect e in Effects) {
-				Effect effect=e;
+			Dictionary<Texture,List<Effect>> targets=new Dictionary<Texture,List<Effect>>();
+			foreach ( Effect effect in Effects) {
 				if (effect.RenderTarget !=null) {
 					if (effect.Visable(now)) {
 						
-						if (!textureStuff.ContainsKey(effect.RenderTarget)) {
-							textureStuff[effect.RenderTarget]=new List<Effect>();
+						if (!targets.ContainsKey(effect.RenderTarget)) {
+							targets[effect.RenderTarget]=new List<Effect>();
 						}
 						
-						textureStuff[effect.RenderTarget].Add(effect);
+						targets[effect.RenderTarget].Add(effect);
 					}
 				}
 			}
 			
 			// Texture passes run before the screen pass so effects drawn to the screen can sample
 			// textures filled this frame.
-			foreach ( Texture target in textureStuff.Keys) {
+			foreach ( Texture target in targets.Keys) {
 				Gl.glViewport(0,0,target.Width,target.Height);//not the whole screen..
 					
 				Gl.glClear( Gl.GL_COLOR_BUFFER_BIT | Gl.GL_DEPTH_BUFFER_BIT);
-				foreach ( Effect e in textureStuff[target]) {
-					Effect effect=e;
+				foreach ( Effect effect in targets[target]) {
 					// Pushing all attribute bits keeps one effect's GL state changes from leaking
 					// into the next.
-					Gl.glPushAttrib(-1);
+					Gl.glPushAttrib(Gl.GL_ALL_ATTRIB_BITS);
 					Draw(effect);
 					Gl.glPopAttrib();
 					CheckOpenGlErrors();
@@ -194,11 +192,10 @@ namespace Talnetec{
 			
 			
 			// Effects with a render target drew into their texture above, not to the screen.
-			foreach(Effect e in Effects){
-				Effect effect=e;
+			foreach(Effect effect in Effects){
 				
 				if (effect.RenderTarget==null && effect.Visable(now)) {
-					Gl.glPushAttrib(-1);
+					Gl.glPushAttrib(Gl.GL_ALL_ATTRIB_BITS);
 					Draw(effect);
 					
 					Gl.glPopAttrib();

@@ -19,10 +19,10 @@ namespace Talnetec {
 		/// Runs on every console write during loading, so each log line redraws the loading screen
 		/// and moves the bar.
 		/// </summary>
-		public static void Drawthingy(object sender, Talnetec.Console.WroteEventArgs e) {
+		public static void DrawLoadingScreen(object sender, Talnetec.Console.WroteEventArgs e) {
 			
 			// save the attributes
-			Gl.glPushAttrib(-1);
+			Gl.glPushAttrib(Gl.GL_ALL_ATTRIB_BITS);
 			
 			// save the matrix
 			Gl.glPushMatrix();
@@ -101,7 +101,7 @@ namespace Talnetec {
 			Spinner    = TextureManager.LoadTexture("loadingScreen","data/loadingSpinner.png");
 			// Hooked only while the script loads; removed before playback so logging no longer
 			// draws the loading screen.
-			Console.GeneralWroteEvent += new Console.WroteEventHandler(Drawthingy);
+			Console.GeneralWroteEvent += new Console.WroteEventHandler(DrawLoadingScreen);
 			
 			// now load the music and script
 			Script sc = new Script();
@@ -114,7 +114,7 @@ namespace Talnetec {
 			Core.Music.Play("data/demo.ogg");
 			
 			// exit the loading screen peek 
-			Console.GeneralWroteEvent -= new Console.WroteEventHandler(Drawthingy);
+			Console.GeneralWroteEvent -= new Console.WroteEventHandler(DrawLoadingScreen);
 			
 			Core.Video.Play(sc.effectManager);
 			Core.Music.Stop();
