@@ -56,9 +56,9 @@ namespace Talnetec{
 			Sdl.SDL_Init(Sdl.SDL_INIT_AUDIO);
 			// initialize the default audio device
 			int result = SdlMixer.Mix_OpenAudio(
-					22050,
+					SdlMixer.MIX_DEFAULT_FREQUENCY,
 					(short)SdlMixer.MIX_DEFAULT_FORMAT,
-					2,
+					SdlMixer.MIX_DEFAULT_CHANNELS,
 					1024);
 			if(result==-1)
 			{
@@ -77,8 +77,7 @@ namespace Talnetec{
 		{
 			get
 			{
-				TimeSpan musicTime=DateTime.Now-start;
-				return (musicTime);
+				return DateTime.Now-start;
 			}	
         }
         

@@ -144,7 +144,7 @@ namespace Talnetec {
 			if (FullScreen) flags = flags | Sdl.SDL_FULLSCREEN;
 			Sdl.SDL_SetVideoMode(Width, Height, 0, flags); 
 				  
-			Sdl.SDL_ShowCursor(0);
+			Sdl.SDL_ShowCursor(Sdl.SDL_DISABLE);
 			
 				  // These strings are read after SDL_SetVideoMode because glGetString needs a
 				  // current GL context.
@@ -180,32 +180,32 @@ namespace Talnetec {
 
 					case Sdl.SDL_KEYDOWN:
 
-						// SDL key code 27 is Escape. Setting Quit does not stop this frame: seeks,
-						// forwarding and drawing still run, and the loop ends at its next check.
-						if (evt.key.keysym.sym == 27) {
+						// Setting Quit does not stop this frame: seeks, forwarding and drawing still
+						// run, and the loop ends at its next check.
+						if (evt.key.keysym.sym == Sdl.SDLK_ESCAPE) {
 							Quit = true;
 						}
 
 						switch(evt.key.keysym.sym){
-						case 97://a
+						case Sdl.SDLK_a:
 							Music.Seek(1);
 							System.Console.WriteLine("seek -1");
 							break;
-						case 115://s
+						case Sdl.SDLK_s:
 							Music.Seek(-1);
 							System.Console.WriteLine("seek +1");
 							break;
 
-						case 122://z
+						case Sdl.SDLK_z:
 							Music.Seek(10);
 							System.Console.WriteLine("seek -10");
 							break;
-						case 120://x
+						case Sdl.SDLK_x:
 							Music.Seek(-10);
 							System.Console.WriteLine("seek +10");
 							break;
 
-						case 121:
+						case Sdl.SDLK_y:
 							break;
 						}
 						// Every key, Escape and the seek keys included, is also passed on to
