@@ -140,15 +140,15 @@ string[] vert_src=readFile("data/pixelshaders/blur.vertex");
 
          //frag
         handle1_frag = Gl.glCreateShaderObjectARB (Gl.GL_FRAGMENT_SHADER_ARB);
-         int  IsCompiled_fragShader1, maxLength;
+         int  IsCompiled, maxLength;
          int length = frag_src.Length;
          Gl.glShaderSourceARB (handle1_frag,length, frag_src, null  );
          Gl.glCompileShaderARB (handle1_frag);
-         Gl.glGetObjectParameterivARB (handle1_frag, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out IsCompiled_fragShader1);
+         Gl.glGetObjectParameterivARB (handle1_frag, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out IsCompiled);
          Gl.glGetObjectParameterivARB (handle1_frag, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out maxLength);
          // On a compile failure the log and every source line are printed before throwing, so Init
          // never attaches a shader that did not compile.
-         if(IsCompiled_fragShader1 == 0)
+         if(IsCompiled == 0)
          {
              Console.WriteLine("Log Length:" + maxLength);
              PrintPixelshaderLog(handle1_frag);
@@ -170,10 +170,9 @@ string[] vert_src=readFile("data/pixelshaders/blur.vertex");
          length = vert_src.Length;
          Gl.glShaderSourceARB (handle1_vert,length, vert_src,null );
          Gl.glCompileShaderARB ( handle1_vert);
-         // The fragment shader's status variable is reused for the vertex shader.
-         Gl.glGetObjectParameterivARB (handle1_vert, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out IsCompiled_fragShader1);
+         Gl.glGetObjectParameterivARB (handle1_vert, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out IsCompiled);
          Gl.glGetObjectParameterivARB (handle1_vert, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out maxLength);
-         if(IsCompiled_fragShader1 == 0)
+         if(IsCompiled == 0)
          {
              Console.WriteLine("Log Length:" + maxLength);
              PrintPixelshaderLog(handle1_vert);
@@ -208,15 +207,13 @@ private void PrintPixelshaderLog(int handle1)
          int length=0;
          
          Gl.glGetObjectParameterivARB (handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out length );
-         int fendmy_dummy;
+         int chars_written;
          
          // The info log needs a buffer of length characters for glGetInfoLogARB to fill.
          var info_log = new System.Text.StringBuilder(length);
-         Gl.glGetInfoLogARB ( handle1, length, out fendmy_dummy, info_log );
-         
-         String info_logb = info_log.ToString();
+         Gl.glGetInfoLogARB ( handle1, length, out chars_written, info_log );
 
-         Console.WriteLine("GLSL Infolog [" + info_logb + "]");
+         Console.WriteLine("GLSL Infolog [" + info_log + "]");
 
 }
 

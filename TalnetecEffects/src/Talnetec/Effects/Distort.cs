@@ -80,8 +80,7 @@ void main(void)
         public Parameter textureMap = new Parameter("texture object", typeof(Texture));
         public Parameter distortMap = new Parameter("map used for distortion", typeof(Texture));
         /// <summary>
-        /// The empty name and double type suggest the host fills this value in each frame, and Draw
-        /// feeds it to every expression.
+        /// EffectManager fills this in each frame, and Draw feeds it to every expression.
         /// </summary>
         public Parameter timer = new Parameter("", typeof(double), 0.0);
 
@@ -120,10 +119,7 @@ void main(void)
         {
             Tao.OpenGl.GlExtensionLoader.LoadAllExtensions();
 
-            
-            String[] vertexShaderString = this.vertexShaderString;
-            String[] fragmentShaderString = this.fragmentShaderString;
-			
+
             /*create a program object */
             p = Gl.glCreateProgramObjectARB();
             /*create a fragment shader object */
@@ -136,14 +132,14 @@ void main(void)
             /*compile the shader */
             Gl.glCompileShaderARB(handle1_frag);
             /*print compile log. useful for debugging NVIDIA GL Pixel Shaders */
-            int success, r;
+            int success, infoLength;
             Gl.glGetObjectParameterivARB(handle1_frag, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out success);
-            Gl.glGetObjectParameterivARB(handle1_frag, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out r);
+            Gl.glGetObjectParameterivARB(handle1_frag, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out infoLength);
             // When compilation fails, the log and the source are printed before throwing, so the
             // failing line can be matched to the log.
-            if (!(success != 0))
+            if (success == 0)
             {
-                Console.WriteLine("Log Length:" + r);
+                Console.WriteLine("Log Length:" + infoLength);
                 PrintPixelshaderLog(handle1_frag);
                 Console.WriteLine("Program:");
                 foreach (String line in fragmentShaderString)
@@ -167,10 +163,10 @@ void main(void)
 
             /* print compile log */
             Gl.glGetObjectParameterivARB(handle1_vert, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out success);
-            Gl.glGetObjectParameterivARB(handle1_vert, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out r);
-            if (!(success != 0))
+            Gl.glGetObjectParameterivARB(handle1_vert, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out infoLength);
+            if (success == 0)
             {
-                Console.WriteLine("Log Length:" + r);
+                Console.WriteLine("Log Length:" + infoLength);
                 PrintPixelshaderLog(handle1_vert);
                 foreach (String line in vertexShaderString)
                 {
@@ -187,7 +183,7 @@ void main(void)
             Gl.glGetObjectParameterivARB(p, Gl.GL_OBJECT_LINK_STATUS_ARB, out success);
             // The link log is printed even on success, because drivers can report warnings there.
             PrintPixelshaderLog(p);
-            if (!(success != 0))
+            if (success == 0)
             {
                 throw new Exception("shader link error");
             }
@@ -205,16 +201,15 @@ void main(void)
         /* pring infolog for a pixelshader handle */
         public void PrintPixelshaderLog(int handle1)
         {
-            int maxlenght;
-            Gl.glGetObjectParameterivARB(handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out maxlenght);
+            int maxLength;
+            Gl.glGetObjectParameterivARB(handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out maxLength);
             int length;
             // The buffer is sized from the reported log length, which includes the terminator. A
             // length of 0 gives an empty buffer.
-            var infolog = new System.Text.StringBuilder(maxlenght);
-            Gl.glGetInfoLogARB(handle1, maxlenght, out length, infolog);
-            string ptrStr = infolog.ToString();
+            var infolog = new System.Text.StringBuilder(maxLength);
+            Gl.glGetInfoLogARB(handle1, maxLength, out length, infolog);
 
-            Console.WriteLine("GLSL Infolog [" + ptrStr + "]");
+            Console.WriteLine("GLSL Infolog [" + infolog + "]");
 
         }
         public override object Draw()

@@ -170,13 +170,13 @@ namespace Talnetec.Effects
 			Tao.OpenGl.GlExtensionLoader.LoadAllExtensions();
 
 			///load shaders
-			var program = readFile("data/pixelshaders/" + name + ".vertex");
-			var program2 = readFile("data/pixelshaders/" + name + ".fragment");
+			var vertexProgram = readFile("data/pixelshaders/" + name + ".vertex");
+			var fragmentProgram = readFile("data/pixelshaders/" + name + ".fragment");
 			
 			p = Gl.glCreateProgramObjectARB();
 			handle1_frag = Gl.glCreateShaderObjectARB(Gl.GL_FRAGMENT_SHADER);
-			int programsize = program2.Length;
-			Gl.glShaderSourceARB(handle1_frag, programsize, program2, null);
+			int programsize = fragmentProgram.Length;
+			Gl.glShaderSourceARB(handle1_frag, programsize, fragmentProgram, null);
 			Gl.glCompileShaderARB(handle1_frag);
 			int compiled, loglen;
 			Gl.glGetObjectParameterivARB(handle1_frag, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out compiled);
@@ -187,7 +187,7 @@ namespace Talnetec.Effects
 				PrintPixelshaderLog(handle1_frag);
 				
 				Console.WriteLine("Program:");
-				foreach(string line in program2)
+				foreach(string line in fragmentProgram)
 				{
 					Console.WriteLine(line);
 				}	
@@ -199,8 +199,8 @@ namespace Talnetec.Effects
 			
 			
 			handle1_vert = Gl.glCreateShaderObjectARB(Gl.GL_VERTEX_SHADER);
-			programsize = program.Length;
-			Gl.glShaderSourceARB(handle1_vert, programsize, program, null);
+			programsize = vertexProgram.Length;
+			Gl.glShaderSourceARB(handle1_vert, programsize, vertexProgram, null);
 			Gl.glCompileShaderARB(handle1_vert);
 
 			Gl.glGetObjectParameterivARB(handle1_vert, Gl.GL_OBJECT_COMPILE_STATUS_ARB, out compiled);
@@ -210,7 +210,7 @@ namespace Talnetec.Effects
 				Console.WriteLine("Log Length:" + loglen);
 				PrintPixelshaderLog(handle1_vert);
 				
-				foreach(string line in program)
+				foreach(string line in vertexProgram)
 				{
 					Console.WriteLine(line);
 				}	
@@ -254,12 +254,11 @@ namespace Talnetec.Effects
 		{
 			int len;
 			Gl.glGetObjectParameterivARB(handle1, Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB, out len);
-			int areallyexcessive;
+			int charsWritten;
 			// A buffer of len characters for the log to be written into.
 			var log = new System.Text.StringBuilder(len);
-			Gl.glGetInfoLogARB(handle1,len, out areallyexcessive, log);
-			string alsowtf = log.ToString();
-			Console.WriteLine("GLSL Infolog ["+alsowtf+"]");
+			Gl.glGetInfoLogARB(handle1,len, out charsWritten, log);
+			Console.WriteLine("GLSL Infolog ["+log+"]");
 		}
 		
 		/// <summary>

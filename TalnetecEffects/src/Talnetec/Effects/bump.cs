@@ -130,7 +130,7 @@ namespace Talnetec.Effects
             string[] frag = readFile("data/pixelshaders/bump.fragment");
 
             int status;
-            int infolog;
+            int infoLength;
 
             p = Gl.glCreateProgramObjectARB();
 
@@ -143,10 +143,10 @@ namespace Talnetec.Effects
             // On a failed compile the log and source are printed and an exception stops Init, so a
             // broken shader never gets attached or linked.
             Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_COMPILE_STATUS_ARB,out status);
-            Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infolog);
+            Gl.glGetObjectParameterivARB(handle1_frag,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infoLength);
             if (status == Gl.GL_FALSE)
             {
-                Console.WriteLine("Log Length:" + infolog);
+                Console.WriteLine("Log Length:" + infoLength);
                 PrintPixelshaderLog(handle1_frag);
 
 	            Console.WriteLine("Program:");
@@ -164,10 +164,10 @@ namespace Talnetec.Effects
             Gl.glCompileShaderARB(handle1_vert);
 
             Gl.glGetObjectParameterivARB(handle1_vert,Gl.GL_OBJECT_COMPILE_STATUS_ARB,out status);
-            Gl.glGetObjectParameterivARB(handle1_vert,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infolog);
+            Gl.glGetObjectParameterivARB(handle1_vert,Gl.GL_OBJECT_INFO_LOG_LENGTH_ARB,out infoLength);
             if (status == Gl.GL_FALSE)
             {
-               Console.WriteLine("Log Length:" + infolog);
+               Console.WriteLine("Log Length:" + infoLength);
                PrintPixelshaderLog(handle1_vert);
 
                foreach (string st in vert)
@@ -207,9 +207,7 @@ namespace Talnetec.Effects
             // A buffer of InfoLogLength characters for the driver to write into.
             var buffer = new System.Text.StringBuilder(InfoLogLength);
             Gl.glGetInfoLogARB(handle1, InfoLogLength, out charsWritten, buffer);
-            string infoLog2 = buffer.ToString();
-
-            Console.WriteLine("GLSL Infolog ["+infoLog2+"]");
+            Console.WriteLine("GLSL Infolog ["+buffer+"]");
         }
 
         /// <summary>
