@@ -40,11 +40,11 @@ namespace Talnetec.Effects
 
 			Gl.glEnable (Gl.GL_BLEND);
 			Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
-			double yo = (double)((Parser)yofs.Value).Calculate();
-			double uy = (double)((Parser)uofs.Value).Calculate();
-			double height = (double)((Parser)this.height.Value).Calculate();
-			double alpha = (double)((Parser)this.alpha.Value).Calculate();
-			double del = (double)((Parser)this.padding.Value).Calculate();
+			double yo = ((Parser)yofs.Value).Calculate();
+			double uy = ((Parser)uofs.Value).Calculate();
+			double height = ((Parser)this.height.Value).Calculate();
+			double alpha = ((Parser)this.alpha.Value).Calculate();
+			double del = ((Parser)this.padding.Value).Calculate();
 			// Alpha only takes effect because blending was enabled above.
 			Gl.glColor4d(1.0, 1.0, 1.0, alpha);
 			Gl.glEnable(Gl.GL_TEXTURE_2D);
@@ -60,19 +60,19 @@ namespace Talnetec.Effects
 				// scroll value; the -1 puts the first frame at x=-1. E.g. height 1, padding 0.05:
 				// width 1.283, step 1.333. With i starting at -1, the strip covers the gap a
 				// positive phase leaves at the left edge.
-				double ty = (double)(i*(width+del) + uy%(width+del) - 1);
+				double x = i*(width+del) + uy%(width+del) - 1;
 
 				Gl.glTexCoord2d(0.0, 0.0);
-				Gl.glVertex2d(ty, yo+del);
+				Gl.glVertex2d(x, yo+del);
 
 				Gl.glTexCoord2d(1.0, 0.0);
-				Gl.glVertex2d(ty +width, yo+del);
+				Gl.glVertex2d(x +width, yo+del);
 
 				Gl.glTexCoord2d(1.0, 1.0);
-				Gl.glVertex2d(ty +width, yo+height-del);
+				Gl.glVertex2d(x +width, yo+height-del);
 
 				Gl.glTexCoord2d(0.0, 1.0);
-				Gl.glVertex2d(ty, yo+height-del);
+				Gl.glVertex2d(x, yo+height-del);
 
 			}
 

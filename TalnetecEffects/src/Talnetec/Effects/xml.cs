@@ -24,18 +24,18 @@ namespace Talnetec.Effects
         {
             // The cache key is the filename followed by the root directory, so the same file under
             // another directory is loaded and cached separately.
-            string start = (string)filename.Value + (string)rootDirectory.Value ; ;
+            string key = (string)filename.Value + (string)rootDirectory.Value ;
             System.Console.WriteLine("xml filename "+filename.Value ) ;
             Mesh.Loader.Loader_xml loader = new Mesh.Loader.Loader_xml();
             loader.DataDir = rootDirectory.Value  as string ;
             // A cache hit skips loading entirely, so the loader's data directory set above only
             // matters on a miss.
-            mesh3d = MeshManager.Get(start); 
+            mesh3d = MeshManager.Get(key); 
             if (mesh3d == null)
             {
                 mesh3d = loader.Load(filename.Value as string);
                 this.start = DateTime.Now;
-                MeshManager.Add(start, mesh3d);
+                MeshManager.Add(key, mesh3d);
                 // Internal data is dropped after caching; later users of the cached object only
                 // get what the display lists keep.
                 mesh3d.DestroyInternalDataKeepDisplayList();
