@@ -66,19 +66,19 @@ namespace Talnetec.Mesh.Loader
         {
          
             Dictionary<string, List<Vertex>> targets = new Dictionary<string,List<Vertex>>();
-            foreach (XmlNode tmpRoot in root)
+            foreach (XmlNode target in root)
             {
-                string name = tmpRoot.Attributes["name"].Value;
+                string name = target.Attributes["name"].Value;
 
                 //load a default position
-                XmlNode pos = tmpRoot.SelectSingleNode("Position");
+                XmlNode pos = target.SelectSingleNode("Position");
                 double x = double.Parse(pos.Attributes["x"].Value);
                 double y = double.Parse(pos.Attributes["y"].Value);
                 double z = double.Parse(pos.Attributes["z"].Value);
                 Vertex position = new Vertex(x,y,z) ;
                 
                 //now load it's path/animation
-                List<Vertex> ante = new List<Vertex>();
+                List<Vertex> path = new List<Vertex>();
                 // Keys are read from the Anim element under Position, not directly under the
                 // target node.
                 foreach (XmlNode sub in pos.SelectNodes("Anim/Position_XYZ/Key"))
@@ -88,14 +88,14 @@ namespace Talnetec.Mesh.Loader
                     z = double.Parse(sub.Attributes["z"].Value);
 
                     Vertex tmp = new Vertex(x,y,z) ;
-                    ante.Add(tmp); 
+                    path.Add(tmp); 
                 }
                 //if there are no anim or lookat data, create a artificial set with one element
-                if (ante.Count<1 ) ante.Add(position) ;
+                if (path.Count<1 ) path.Add(position) ;
 
                 // Every target ends up with at least one position, so cameras can always add at
                 // least one look-at point.
-                targets[name] = ante;              
+                targets[name] = path;              
              }
         
             return targets ;
@@ -229,26 +229,26 @@ namespace Talnetec.Mesh.Loader
                                  geometry.Textures[channel].Add(uvmap); 
                             }   
                 }
-                foreach (XmlNode item2 in item.SelectNodes("./Faces/Face"))
+                foreach (XmlNode faceNode in item.SelectNodes("./Faces/Face"))
                 {
                         Face theFace = new Face();
 
                         theFace.Material = new List<Material>(); 
 
-                        foreach (XmlNode material in item2.ChildNodes)
+                        foreach (XmlNode element in faceNode.ChildNodes)
                         {
                             int index = 0;  //vertex, or texture
-                            switch (material.Name)
+                            switch (element.Name)
                             {
                                 case "VertIndices"  :
                                 {
                                     index = 0 ; 
-                                    foreach (XmlNode item3 in material.ChildNodes)
+                                    foreach (XmlNode vertex in element.ChildNodes)
                                     {
                                         VertexIndex tmp = new VertexIndex();
                                         // Face indices in the file are 1-based; subtracting one
                                         // turns id 1 into vertex 0.
-                                        tmp.Vertex= int.Parse(item3.Attributes["id"].Value) -1;
+                                        tmp.Vertex= int.Parse(vertex.Attributes["id"].Value) -1;
                                         theFace[index] = tmp ;
                                         index++;
 
@@ -257,22 +257,22 @@ namespace Talnetec.Mesh.Loader
                                 case "TexVertIndices":
                                 {
                                     index = 0 ; 
-                                    int channel = int.Parse(material.Attributes["channel"].Value);
-                                    string materialIndex = material.Attributes["material"].Value;
+                                    int channel = int.Parse(element.Attributes["channel"].Value);
+                                    string materialIndex = element.Attributes["material"].Value;
 
                                     // A material index of -1 means no material and stores null for
                                     // that channel.
                                     if ( materialIndex != "-1") 
                                         theFace.Material.Insert(channel , scene.Materials[ int.Parse(materialIndex)] );
                                     else 
-                                        theFace.Material.Insert(channel, ( Material)null);
+                                        theFace.Material.Insert(channel, null);
 
-                                    foreach (XmlNode item4 in material.ChildNodes)
+                                    foreach (XmlNode texVertex in element.ChildNodes)
                                     {
                                         // The face's vertex indices must come before its
                                         // TexVertIndices, since the UVs are attached to the
                                         // entries already set at each position.
-                                        theFace[index].UV.Insert(channel, int.Parse(item4.Attributes["id"].Value)-1);
+                                        theFace[index].UV.Insert(channel, int.Parse(texVertex.Attributes["id"].Value)-1);
                                         index++;
                                     }
                                     
@@ -283,9 +283,9 @@ namespace Talnetec.Mesh.Loader
                                 default:
                                    // Any face child other than the three known names aborts the
                                    // whole load.
-                                   throw new Exception("hsd : unknwon faceelement " + material.Name );
-                            }; //Switch material.Name
-                        }// foreach (XmlNode material in item->ChildNodes)
+                                   throw new Exception("hsd : unknwon faceelement " + element.Name );
+                            }; //Switch element.Name
+                        }// foreach (XmlNode element in faceNode->ChildNodes)
                         geometry.Faces.Add(theFace);
                 }// foreach (xmlNode Item in Object3d.Childs)
 
