@@ -99,39 +99,38 @@ namespace Talnetec{
         /// Builds an effect from an effect element: type, name, start and stop in seconds, then its
         /// children.
         /// </summary>
-        public Effect LoadEffect(XmlNode nodeList)
+        public Effect LoadEffect(XmlNode effectNode)
         {
             // CreateEffect throws on an unknown type, so the null check below never fires for that
             // case.
-            Effect effect = effectManager.CreateEffect(nodeList.Attributes.GetNamedItem("type").InnerText);
+            Effect effect = effectManager.CreateEffect(effectNode.Attributes.GetNamedItem("type").InnerText);
             // uuiterst nuttig.. enigste manier om zo te checken... zoiets mag wel hardere error gooien dan is plaats.
             if (effect==null){
-                throw new Exception("plugin \""+nodeList.InnerText+"\" not found");
+                throw new Exception("plugin \""+effectNode.InnerText+"\" not found");
             }
-            effect.Name = nodeList.Attributes.GetNamedItem("name").InnerText;
+            effect.Name = effectNode.Attributes.GetNamedItem("name").InnerText;
             console.WriteLine(effect.Name);
             
             double start,stop;
             
             // Start and stop are seconds as decimals, parsed with the invariant culture set in
             // Main.
-            start = Convert.ToDouble(nodeList.Attributes.GetNamedItem("start").InnerText);
-            stop  = Convert.ToDouble(nodeList.Attributes.GetNamedItem("stop").InnerText);
+            start = Convert.ToDouble(effectNode.Attributes.GetNamedItem("start").InnerText);
+            stop  = Convert.ToDouble(effectNode.Attributes.GetNamedItem("stop").InnerText);
             effect.Start = TimeSpan.FromSeconds(start);
             effect.Stop  = TimeSpan.FromSeconds(stop);
             
             
-            string temp,name;
+            string name;
             
             Parser parser;
             
-            foreach(XmlNode node in nodeList.ChildNodes){
+            foreach(XmlNode node in effectNode.ChildNodes){
                 console.WriteLine("doing node : "+node.Name);
                 
                 switch(node.Name){
                     case "rendertarget":
-                        temp=node.Attributes.GetNamedItem("texture").InnerText;
-                        effect.RenderTarget=TextureManager.Get(temp);
+                        effect.RenderTarget=TextureManager.Get(node.Attributes.GetNamedItem("texture").InnerText);
                         
                         // continue jumps to the next child; only elements not handled by a case
                         // reach the throw below.
