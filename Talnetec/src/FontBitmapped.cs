@@ -125,7 +125,7 @@ public class FontBitmapped{
     private void MakeRasterFont()
     {
         int i,j;
-        byte[] forloop_temp=new byte[13];
+        byte[] bitmap=new byte[13];
         // Byte alignment is needed because each bitmap row is one byte; the default of 4 would
         // misread the rows.
         Gl.glPixelStorei (Gl.GL_UNPACK_ALIGNMENT, 1);
@@ -137,13 +137,13 @@ public class FontBitmapped{
             for (int k=0; k < 13; k++) {
                 // Copies row i of the 2D table into a flat buffer because glBitmap takes a
                 // one-dimensional array.
-                forloop_temp[count]=letters[i,k];
+                bitmap[count]=letters[i,k];
                 count++;
             }
             Gl.glNewList(fontOffset + j, Gl.GL_COMPILE);
             // Each glyph is 8x13 with origin raised 2 pixels and advances the raster position 10
             // pixels to the right.
-            Gl.glBitmap(8, 13, 0.0F, 2.0F, 10.0F, 0.0F, forloop_temp);
+            Gl.glBitmap(8, 13, 0.0F, 2.0F, 10.0F, 0.0F, bitmap);
             Gl.glEndList();
         }
         	// Code 32 is space; its blank bitmap still advances 10 pixels.

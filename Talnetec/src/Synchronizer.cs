@@ -61,7 +61,7 @@ public class Synchronizer
    
 
             }
-            TimeMatrix[i]=(double[])(al.ToArray(typeof(double)));
+            TimeMatrix[i]=(double[])al.ToArray(typeof(double));
         }
         
         //show syncmatrix
@@ -87,7 +87,7 @@ public class Synchronizer
         		}
 				// Before the first event the value is negative; a channel with no events throws on
 				// index 0.
-				Samples[i]=Convert.ToDouble(time-TimeMatrix[i][start]);
+				Samples[i]=time-TimeMatrix[i][start];
         	}
         }
 	}

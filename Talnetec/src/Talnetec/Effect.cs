@@ -73,8 +73,7 @@ namespace Talnetec
 		
 		public override String ToString ()
 		{
-			String res = "effectx0r:";
-			return res;
+			return "effectx0r:";
 		}
 		
 		public virtual void Init ()
@@ -109,7 +108,7 @@ namespace Talnetec
 				FieldInfo f = fi[i];
 				if(f.FieldType == typeof(Parameter))
 				{
-					r[f.Name] = ((Parameter)(t.GetField(f.Name).GetValue(this)));
+					r[f.Name] = (Parameter)f.GetValue(this);
 				}
 			}
 			return r;
