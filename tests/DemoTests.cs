@@ -54,7 +54,7 @@ namespace Talnetec.Tests
 			// Escape ends Display; what the window system sent since start-up keeps the
 			// configured size.
 			Core.Video.Quit = false;
-			Push(Sdl.SDL_KEYDOWN, 27, 0, 0);
+			Push(Sdl.SDL_KEYDOWN, Sdl.SDLK_ESCAPE, 0, 0);
 			Core.Video.Play(new EffectManager());
 			Assert.AreEqual(800, Core.Video.Width);
 			Assert.AreEqual(600, Core.Video.Height);
@@ -67,7 +67,7 @@ namespace Talnetec.Tests
 			Push(Sdl.SDL_KEYDOWN, 'x', 0, 0);
 			Push(Sdl.SDL_KEYDOWN, 's', 0, 0);
 			Push(Sdl.SDL_VIDEORESIZE, 0, 640, 400);
-			Push(Sdl.SDL_KEYDOWN, 27, 0, 0);
+			Push(Sdl.SDL_KEYDOWN, Sdl.SDLK_ESCAPE, 0, 0);
 			Core.Video.Quit = false;
 			Core.Video.Play(new EffectManager());
 			KeyBoard.KeyDown -= handler;
